@@ -49,12 +49,12 @@ namespace torneTec.CmnEcuConfigBaseServices
         internal string Name;
         internal string QualifiedName;
 
-        internal static object Create(Type type, string name, string qualifiedName)
+        internal static object Create(Type type, string name, string ownerQualifiedName)
         {
             var proxy = (WrapperProxy)Create(type, typeof(WrapperProxy));
             proxy.Type = type;
             proxy.Name = name;
-            proxy.QualifiedName = qualifiedName;
+            proxy.QualifiedName = ownerQualifiedName + "/" + name;
             return proxy;
         }
 
@@ -85,7 +85,7 @@ namespace torneTec.CmnEcuConfigBaseServices
                 }
                 else if (typeof(IModuleContainer).IsAssignableFrom(type))
                 {
-                    value = Create(type, property, QualifiedName + "/" + property);
+                    value = Create(type, property, QualifiedName);
                 }
                 else
                 {
@@ -111,7 +111,7 @@ namespace torneTec.CmnEcuConfigBaseServices
 
         internal T Create(string name)
         {
-            return (T)WrapperProxy.Create(typeof(T), name, ownerQualifiedName + "/" + name);
+            return (T)WrapperProxy.Create(typeof(T), name, ownerQualifiedName);
         }
     }
 }

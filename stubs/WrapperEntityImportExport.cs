@@ -32,7 +32,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
         /// </summary>
         public static T Import<T>(ModuleConfiguration moduleConfiguration) where T : IModule
         {
-            var wrapper = (WrapperProxy)WrapperProxy.Create(typeof(T), moduleConfiguration.Name, moduleConfiguration.QualifiedName);
+            var wrapper = (WrapperProxy)WrapperProxy.Create(typeof(T), moduleConfiguration.Name, moduleConfiguration.Owner?.QualifiedName);
             Read(wrapper, moduleConfiguration, moduleConfiguration.DefinitionReference, moduleConfiguration);
             return (T)(object)wrapper;
         }
@@ -61,7 +61,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                 {
                     foreach (EcuConfigurationContainer container in moduleConfiguration.Container.Where(c => c.Owner == element && c.DefinitionReference == reference))
                     {
-                        var child = (WrapperProxy)WrapperProxy.Create(containerType, container.Name, wrapper.QualifiedName + "/" + container.Name);
+                        var child = (WrapperProxy)WrapperProxy.Create(containerType, container.Name, wrapper.QualifiedName);
                         ((IModuleContainer)child).Description = container.Description;
                         if (containerType == property.PropertyType)
                         {
