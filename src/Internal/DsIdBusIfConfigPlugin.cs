@@ -120,7 +120,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.DsIdBusIfPlugin.Internal
 
             // Update the values of the OwnerSystemValue property.
             if (connectionAnalysisMethod != null)
-                connectionAnalysisMethod(((ValueElement)ecuConfiguration).OwnerSystemValue, ConnectionAnalyzer.AnalysisType.Full);
+                connectionAnalysisMethod(ecuConfiguration.OwnerSystemValue, ConnectionAnalyzer.AnalysisType.Full);
 
             InternalUpdateIdBusIfConfiguration();
 	    	
@@ -301,7 +301,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.DsIdBusIfPlugin.Internal
                                 throw new DsIdBusIfPluginException("Update EcuC configuration before updating the DsIdBusIf configuration.");
                             }                       
                             // Configure the reference to the PDU
-                            pduConfig.DsIdBusIfPduReference = (string)iPduPath.GlobalPdu.QualifiedName;
+                            pduConfig.DsIdBusIfPduReference = iPduPath.GlobalPdu.QualifiedName;
                             iPduPath.Direction |= IPduDirectionType.transmission;
                             // Flags are OR'ed in, so directions and destinations from other buses
                             // or earlier runs are kept.
@@ -375,7 +375,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.DsIdBusIfPlugin.Internal
                                 throw new DsIdBusIfPluginException("Update EcuC configuration before updating the DsIdBusIf configuration.");
                             }
                             // Configure the reference to the PDU
-                            pduConfig.DsIdBusIfPduReference = (string)iPduPath.GlobalPdu.QualifiedName;
+                            pduConfig.DsIdBusIfPduReference = iPduPath.GlobalPdu.QualifiedName;
                             iPduPath.Direction |= IPduDirectionType.reception;
                             // Unlike the destination on TX, the source is assigned, not OR'ed. The
                             // dedicated path returned for reception already has this source or
@@ -473,7 +473,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.DsIdBusIfPlugin.Internal
                 // Paths are linked only after the wrapper has been written back into the module
                 // configuration. The DsIdBusIfPdu containers found by name below exist only after
                 // that export. If the export fails, no path gets a source or destination.
-                if (torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityImportExport.EntityExport.Export(dsIdBusIfModuleConfiguration, (IModule) idBusIfWrapper) ==
+                if (torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityImportExport.EntityExport.Export(dsIdBusIfModuleConfiguration, idBusIfWrapper) ==
                     EnumImportExportResult.Succeeded)
                 {
                     foreach (KeyValuePair<IDsIdBusIfPdu, IPduPath> keyValuePair in pduList)
