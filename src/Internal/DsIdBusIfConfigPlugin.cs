@@ -194,9 +194,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.DsIdBusIfPlugin.Internal
                 }
             }
             // Check if the Det module is available in this configuration.
-            idBusIfWrapper.DsIdBusIfGeneral.DsIdBusIfDevErrorDetect = ecuConfiguration.Modules.Any(m => m.DefinitionReference.EndsWith("/Det", StringComparison.InvariantCulture))
-                ? true
-                : false;
+            idBusIfWrapper.DsIdBusIfGeneral.DsIdBusIfDevErrorDetect = ecuConfiguration.Modules.Any(m => m.DefinitionReference.EndsWith("/Det", StringComparison.InvariantCulture));
         }
 
         IDsIdBusIfIdealizedController UpdateControllerConfiguration(
@@ -478,14 +476,12 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.DsIdBusIfPlugin.Internal
                 {
                     foreach (KeyValuePair<IDsIdBusIfPdu, IPduPath> keyValuePair in pduList)
                     {
-                        KeyValuePair<IDsIdBusIfPdu, IPduPath> tmp = keyValuePair;
-
                         // The container is matched by name to the wrapper PDU, and the name
                         // includes the LinIf or FrIf prefix. The first container whose definition
                         // ends in DsIdBusIfPdu with that name is used.
                         EcuConfigurationContainer dsIdBusIfPdu =
                             dsIdBusIfModuleConfiguration.Container.FirstOrDefault(
-                                            c => c.DefinitionReference.EndsWith("DsIdBusIfPdu", StringComparison.InvariantCulture) && c.Name.Equals(tmp.Key.GetName()));
+                                            c => c.DefinitionReference.EndsWith("DsIdBusIfPdu", StringComparison.InvariantCulture) && c.Name.Equals(keyValuePair.Key.GetName()));
                         if (dsIdBusIfPdu != null)
                         {
                             switch (keyValuePair.Key.DsIdBusIfPduDirection)
